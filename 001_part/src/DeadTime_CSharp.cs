@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[System.Serializable]
+public partial class DeadTime : MonoBehaviour
+{
+    void Awake()
+    { 
+        Destroy(gameObject, deadTime);
+    }
+}

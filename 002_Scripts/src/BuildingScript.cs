@@ -1,0 +1,15 @@
+using Assets.Scripts.Units;
+using UnityEngine;
+
+public class BuildingScript : UnitScript
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
