@@ -1,4 +1,5 @@
-using Assets.Scripts.Unlockables;
+using Assets.Scripts;
+using static Assets.Scripts.Unlockables;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using UnityEngine.UI;
+using Assets.Scripts;
 
 /// <summary>
 /// Implements behavior of a construction site for a totem.

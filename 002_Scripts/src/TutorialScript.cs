@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Assets.Scripts;
 using Assets.Scripts.Units;
 
 public class TutorialScript : MonoBehaviour 

@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Assets.Scripts;
+using Assets.Scripts.CombatSystem;
 using Assets.Scripts.Units;
 using Assets.Scripts.Weapons;
 

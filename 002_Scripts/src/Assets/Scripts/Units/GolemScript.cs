@@ -386,7 +386,7 @@ namespace Assets.Scripts.Units
 
         public override float GetDamagePerSecond(DestroyableObjectScript enemy)
         {
-            return CombatSystem.CalculateDamage(enemy, this.AttackPower, this.DamageBonuses) / AttackCoolDownTime;
+            return CombatSystem.CombatSystem.CalculateDamage(enemy, this.AttackPower, this.DamageBonuses) / AttackCoolDownTime;
         }
     }
 }

@@ -243,7 +243,7 @@ namespace Assets.Scripts.Units
 
             if (gunshot != null)
             {
-                return CombatSystem.CalculateDamage(enemy, gunshot.AttackPower, gunshot.DamageBonuses) / AttackCoolDownTime;
+                return CombatSystem.CombatSystem.CalculateDamage(enemy, gunshot.AttackPower, gunshot.DamageBonuses) / AttackCoolDownTime;
             }
 
             return base.GetDamagePerSecond(enemy);

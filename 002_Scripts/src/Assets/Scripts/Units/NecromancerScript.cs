@@ -416,7 +416,7 @@ namespace Assets.Scripts.Units
             var spellBoltScript = this.SpellBoltPrefab.GetComponent<SpellBoltScript>();
             if (spellBoltScript != null)
             {
-                return CombatSystem.CalculateDamage(enemy, spellBoltScript.AttackPower, spellBoltScript.DamageBonuses) / this.AttackCoolDownTime;
+                return CombatSystem.CombatSystem.CalculateDamage(enemy, spellBoltScript.AttackPower, spellBoltScript.DamageBonuses) / this.AttackCoolDownTime;
             }
 
             return base.GetDamagePerSecond(enemy);

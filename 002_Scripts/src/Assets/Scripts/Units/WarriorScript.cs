@@ -225,7 +225,7 @@ namespace Assets.Scripts.Units
 
         public override float GetDamagePerSecond(DestroyableObjectScript enemy)
         {
-            return CombatSystem.CalculateDamage(enemy, AttackPower, this.DamageBonuses)/AttackCoolDownTime;
+            return CombatSystem.CombatSystem.CalculateDamage(enemy, AttackPower, this.DamageBonuses)/AttackCoolDownTime;
         }
 
     }

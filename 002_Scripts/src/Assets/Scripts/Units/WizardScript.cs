@@ -183,7 +183,7 @@ namespace Assets.Scripts.Units
             var spell = LightningPrefab.GetComponent<LightningSpellScript>();
             if (spell != null)
             {
-                return CombatSystem.CalculateDamage(enemy, spell.AttackPower, spell.DamageBonuses) / AttackCoolDownTime;
+                return CombatSystem.CombatSystem.CalculateDamage(enemy, spell.AttackPower, spell.DamageBonuses) / AttackCoolDownTime;
             }
             return base.GetDamagePerSecond(enemy);
         }

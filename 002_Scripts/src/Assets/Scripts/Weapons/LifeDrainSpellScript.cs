@@ -27,7 +27,7 @@ namespace Assets.Scripts.Weapons
 
 			if (Target != null)
 			{
-				int actualDamage = Mathf.Max(0, Mathf.Min(Target.HitPoints, CombatSystem.CalculateDamage(Attacker, AttackPower, DamageBonuses)));
+				int actualDamage = Mathf.Max(0, Mathf.Min(Target.HitPoints, CombatSystem.CombatSystem.CalculateDamage(Attacker, AttackPower, DamageBonuses)));
 				Target.DoAttack(Attacker, AttackPower, DamageBonuses, 0);
 				Attacker.HitPoints = Mathf.Min(Attacker.MaxHitPoints, (int)(Attacker.HitPoints + actualDamage * 0.5f));
 			}

@@ -1,0 +1,43 @@
+// Stand-in for the Unity 4 engine (UnityEngine): audio sources, clips and the listener; no sound is played, only state is kept.
+namespace UnityEngine
+{
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public float minDistance = 1f;
+        public float maxDistance = 500f;
+        private bool playing;
+
+        public bool isPlaying { get { return playing; } }
+
+        public void Play()
+        {
+            playing = true;
+        }
+
+        public void PlayDelayed(float delay)
+        {
+            playing = true;
+        }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+        }
+
+        public void Stop()
+        {
+            playing = false;
+        }
+    }
+
+    public class AudioClip : Object
+    {
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static bool pause;
+    }
+}
