@@ -30,7 +30,7 @@ public abstract class NavAgentBase : MonoBehaviour
 
 	protected abstract void Stand();
 
-	protected void Update()
+	void Update()
 	{
 		DestroyableObjectScript self = this.GetComponent<DestroyableObjectScript>();
 		UnitScript unit = this.GetComponent<UnitScript>();

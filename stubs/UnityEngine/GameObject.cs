@@ -67,9 +67,9 @@ namespace UnityEngine
             return this.components.OfType<T>().FirstOrDefault(c => c);
         }
 
-        internal List<Component> GetComponents()
+        public T[] GetComponents<T>() where T : Component
         {
-            return this.components.Where(c => c).ToList();
+            return this.components.OfType<T>().Where(c => c).ToArray();
         }
 
         public T GetComponentInChildren<T>() where T : Component

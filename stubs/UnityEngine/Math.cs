@@ -14,6 +14,8 @@ namespace UnityEngine
             this.y = y;
         }
 
+        public float magnitude { get { return (float)System.Math.Sqrt(x * x + y * y); } }
+
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }

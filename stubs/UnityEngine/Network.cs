@@ -85,7 +85,7 @@ namespace UnityEngine
                 return;
             }
 
-            foreach (var component in this.gameObject.GetComponents())
+            foreach (var component in this.gameObject.GetComponents<Component>())
             {
                 var method = Host.Find(component.GetType(), name, args.Length);
                 if (method != null && method.IsDefined(typeof(RPC)))

@@ -164,9 +164,10 @@ namespace Assets.Scripts
                 {
                     Touch first = Input.GetTouch(0);
                     Touch second = Input.GetTouch(1);
-                    float distance = (first.position - second.position).magnitude;
-                    float lastDistance = ((first.position - first.deltaPosition) - (second.position - second.deltaPosition)).magnitude;
-                    camera.fieldOfView = Mathf.Clamp(camera.fieldOfView - (distance - lastDistance) * ZoomSpeed, 20f, 80f);
+                    Vector2 spread = first.position - second.position;
+                    Vector2 lastSpread = (first.position - first.deltaPosition) - (second.position - second.deltaPosition);
+                    float pinch = Mathf.Sqrt(spread.x * spread.x + spread.y * spread.y) - Mathf.Sqrt(lastSpread.x * lastSpread.x + lastSpread.y * lastSpread.y);
+                    camera.fieldOfView = Mathf.Clamp(camera.fieldOfView - pinch * ZoomSpeed, 20f, 80f);
                 }
                 else if (isMouseButtonDown && this.wasMouseButtonDown)
                 {

@@ -40,7 +40,7 @@ namespace Assets.Scripts
         /// </summary>
         public static int GetServiceStarCount(int score)
         {
-            return score <= 0 ? 0 : Mathf.Clamp(1 + score / 10, 1, 5);
+            return score <= 0 ? 0 : Mathf.Min(1 + score / 10, 5);
         }
 
         private static string GetKey(string levelScene, string difficulty)

@@ -1,0 +1,178 @@
+// The start of "Tug of Magic", standing in for the Unity player: it registers the scenes, loads the first one
+// and passes the player's actions, read from standard input one a line, to the game:
+//   wait S | click NAME | call NAME METHOD [ARG ...] | show NAME | list [TEXT] | drag DX DY | pinch D | key Escape | quit
+// A name that several objects share is told apart as NAME#2, NAME#3 ... (as `list` shows them).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Program
+{
+    public static void Main()
+    {
+        Scenes.Register();
+        Host.Boot(MainMenuLogic.MainMenuSceneName);
+        Host.Step();
+        string line;
+        while (!Host.HasQuit && (line = Console.ReadLine()) != null)
+        {
+            Act(line.Trim());
+        }
+
+        Application.Quit();
+    }
+
+    /// <summary>Carries out one of the player's actions.</summary>
+    public static void Act(string line)
+    {
+        var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        var rest = words.Length > 1 ? line.Substring(words[0].Length).Trim() : string.Empty;
+        switch (words.Length > 0 ? words[0] : string.Empty)
+        {
+            case "wait":
+                Host.Run(Number(words[1]));
+                break;
+            case "click":
+                Host.Click(Find(rest) ?? throw new ArgumentException("No object called " + rest));
+                Host.Step();
+                break;
+            case "call":
+                Call(words.Skip(1).ToArray());
+                break;
+            case "show":
+                Show(Find(rest));
+                break;
+            case "list":
+                Console.WriteLine(string.Join(Environment.NewLine, Names().Where(n => n.Contains(rest))));
+                break;
+            case "drag":
+                Host.Drag(Number(words[1]), Number(words[2]));
+                Host.Run(0.5f);
+                break;
+            case "pinch":
+                Host.Pinch(Number(words[1]));
+                Host.Run(0.5f);
+                break;
+            case "key":
+                Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                Host.Step();
+                break;
+            case "quit":
+                Application.Quit();
+                break;
+            case "":
+                break;
+            default:
+                Console.WriteLine("Unknown action: " + line);
+                break;
+        }
+    }
+
+    private static float Number(string word)
+    {
+        return float.Parse(word, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>The names of the scene's objects, a name that several share numbered from its second on.</summary>
+    private static List<string> Names()
+    {
+        var seen = new Dictionary<string, int>();
+        var names = new List<string>();
+        foreach (var o in UnityEngine.Object.FindObjectsOfType<Transform>())
+        {
+            seen[o.name] = seen.TryGetValue(o.name, out var count) ? count + 1 : 1;
+            names.Add(seen[o.name] == 1 ? o.name : o.name + "#" + seen[o.name]);
+        }
+
+        return names;
+    }
+
+    private static GameObject Find(string name)
+    {
+        var index = Names().IndexOf(name);
+        return index < 0 ? null : UnityEngine.Object.FindObjectsOfType<Transform>()[index].gameObject;
+    }
+
+    /// <summary>Fires a dfGUI event binding: the longest leading words that name an object, then the method and its arguments.</summary>
+    private static void Call(string[] words)
+    {
+        for (var n = words.Length - 1; n > 0; n--)
+        {
+            var target = Find(string.Join(" ", words.Take(n)));
+            if (target == null)
+            {
+                continue;
+            }
+
+            foreach (var script in target.GetComponents<MonoBehaviour>())
+            {
+                var method = script.GetType().GetMethod(words[n], BindingFlags.Public | BindingFlags.Instance);
+                if (method != null)
+                {
+                    var args = new Queue<string>(words.Skip(n + 1));
+                    var result = method.Invoke(script, method.GetParameters().Select(p => Argument(p.ParameterType, target, args)).ToArray());
+                    if (method.ReturnType != typeof(void))
+                    {
+                        Console.WriteLine(result);
+                    }
+
+                    return;
+                }
+            }
+        }
+
+        Console.WriteLine("No such object or method: " + string.Join(" ", words));
+    }
+
+    /// <summary>A word parsed to the parameter's type; a component parameter gets it from the object that the word names, or else from the called object.</summary>
+    private static object Argument(Type type, GameObject target, Queue<string> args)
+    {
+        if (typeof(Component).IsAssignableFrom(type))
+        {
+            var owner = args.Count > 0 ? Find(args.Dequeue()) : target;
+            return owner.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
+        }
+
+        return args.Count > 0 ? Convert.ChangeType(args.Dequeue(), type, CultureInfo.InvariantCulture) : (type.IsValueType ? Activator.CreateInstance(type) : null);
+    }
+
+    /// <summary>Prints the public fields and properties of the object's scripts, static ones included.</summary>
+    private static void Show(GameObject target)
+    {
+        foreach (var script in target.GetComponents<MonoBehaviour>())
+        {
+            Console.WriteLine("[" + script.GetType().Name + "]");
+            const BindingFlags Flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+            var type = script.GetType();
+            foreach (var field in type.GetFields(Flags).Where(f => !f.IsLiteral))
+            {
+                Console.WriteLine("  " + field.Name + " = " + Text(field.GetValue(field.IsStatic ? null : script)));
+            }
+
+            foreach (var property in type.GetProperties(Flags).Where(p => p.CanRead && p.GetIndexParameters().Length == 0 && p.DeclaringType != typeof(Component) && p.DeclaringType != typeof(Behaviour) && p.DeclaringType != typeof(UnityEngine.Object)))
+            {
+                object value;
+                try
+                {
+                    value = property.GetValue(property.GetGetMethod().IsStatic ? null : script);
+                }
+                catch (TargetInvocationException e)
+                {
+                    value = e.InnerException.GetType().Name;
+                }
+
+                Console.WriteLine("  " + property.Name + " = " + Text(value));
+            }
+        }
+    }
+
+    private static string Text(object value)
+    {
+        return value is System.Collections.IEnumerable list && !(value is string)
+            ? "[" + string.Join(", ", list.Cast<object>().Select(Text)) + "]"
+            : value == null ? "null" : value.ToString();
+    }
+}
