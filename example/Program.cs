@@ -29,15 +29,22 @@ public static class Program
     public static void Act(string line)
     {
         var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        var rest = words.Length > 1 ? line.Substring(words[0].Length).Trim() : string.Empty;
-        switch (words.Length > 0 ? words[0] : string.Empty)
+        var action = words.Length > 0 ? words[0] : string.Empty;
+        var rest = words.Length > 1 ? line.Substring(action.Length).Trim() : string.Empty;
+        if ((action == "click" || action == "show") && Find(rest) == null)
+        {
+            Console.WriteLine("No object called " + rest);
+            return;
+        }
+
+        switch (action)
         {
             case "wait":
                 Host.Run(Number(words[1]));
                 break;
             case "click":
-                Host.Click(Find(rest) ?? throw new ArgumentException("No object called " + rest));
-                Host.Step();
+                Host.Click(Find(rest));
+                Host.Run(0.1f);
                 break;
             case "call":
                 Call(words.Skip(1).ToArray());
