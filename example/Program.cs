@@ -1,6 +1,7 @@
 // The start of "Tug of Magic", standing in for the Unity player: it registers the scenes, loads the first one
 // and passes the player's actions, read from standard input one a line, to the game:
 //   wait S | click NAME | call NAME METHOD [ARG ...] | show NAME | list [TEXT] | drag DX DY | pinch D | key Escape | quit
+// The first scene is "MainMenuScene", or the one named by the first argument (as the editor plays any scene).
 // A name that several objects share is told apart as NAME#2, NAME#3 ... (as `list` shows them).
 using System;
 using System.Collections.Generic;
@@ -11,10 +12,10 @@ using UnityEngine;
 
 public static class Program
 {
-    public static void Main()
+    public static void Main(string[] args)
     {
         Scenes.Register();
-        Host.Boot(MainMenuLogic.MainMenuSceneName);
+        Host.Boot(args.Length > 0 ? args[0] : MainMenuLogic.MainMenuSceneName);
         Host.Step();
         string line;
         while (!Host.HasQuit && (line = Console.ReadLine()) != null)

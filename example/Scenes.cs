@@ -294,8 +294,8 @@ public static class Scenes
         Add<MainLogic>(Make("MainLogic", Vector3.zero));
         var camera = Camera("Main Camera", new Vector3(0, 30, -30), true);
         Add<Collider>(Make("Ground", new Vector3(0, -0.5f, 0)), c => c.size = new Vector3(200, 1, 200));
-        Tower("Blue", -40);
-        Tower("Red", 40);
+        Tower("Blue", -40, !tutorial);
+        Tower("Red", 40, !tutorial);
         foreach (var team in new[] { "Blue", "Red" })
         {
             for (var i = 1; i <= 3; i++)
