@@ -121,10 +121,17 @@ public static class Program
                 if (method != null)
                 {
                     var args = new Queue<string>(words.Skip(n + 1));
-                    var result = method.Invoke(script, method.GetParameters().Select(p => Argument(p.ParameterType, target, args)).ToArray());
-                    if (method.ReturnType != typeof(void))
+                    try
                     {
-                        Console.WriteLine(result);
+                        var result = method.Invoke(script, method.GetParameters().Select(p => Argument(p.ParameterType, target, args)).ToArray());
+                        if (method.ReturnType != typeof(void))
+                        {
+                            Console.WriteLine(result);
+                        }
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        Console.Error.WriteLine(e.InnerException);
                     }
 
                     return;
@@ -135,12 +142,25 @@ public static class Program
         Console.WriteLine("No such object or method: " + string.Join(" ", words));
     }
 
-    /// <summary>A word parsed to the parameter's type; a component parameter gets it from the object that the word names, or else from the called object.</summary>
+    /// <summary>A word parsed to the parameter's type; a component parameter gets it from the object that the leading words name, or else from the called object.</summary>
     private static object Argument(Type type, GameObject target, Queue<string> args)
     {
         if (typeof(Component).IsAssignableFrom(type))
         {
-            var owner = args.Count > 0 ? Find(args.Dequeue()) : target;
+            var owner = target;
+            for (var n = args.Count; n > 0; n--)
+            {
+                var named = Find(string.Join(" ", args.Take(n)));
+                if (named != null)
+                {
+                    owner = named;
+                    for (; n > 0; n--)
+                    {
+                        args.Dequeue();
+                    }
+                }
+            }
+
             return owner.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
         }
 

@@ -64,9 +64,10 @@ namespace UnityEngine
             return prefab;
         }
 
-        /// <summary>Loads the first level.</summary>
+        /// <summary>Loads the first level: the game runs (again).</summary>
         public static void Boot(string level)
         {
+            HasQuit = false;
             Application.LoadLevel(level);
             LoadPendingLevel();
         }
