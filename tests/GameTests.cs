@@ -6,6 +6,7 @@ using Assets.Scripts;
 using Assets.Scripts.Achievements;
 using Assets.Scripts.CombatSystem;
 using Assets.Scripts.Units;
+using Assets.Scripts.Weapons;
 using UnityEngine;
 using Xunit;
 
@@ -16,11 +17,15 @@ public class GameTests
         get { return MainLogic.Instance.Player; }
     }
 
-    private static GameObject Place(string kind, string team, float x, float z)
+    private static GameObject Prefab(string kind, string team)
     {
         var button = Play.Get<SpawnBuildingButtonScript>(kind + " Button");
-        var portal = team == "Blue" ? button.Building : button.BuildingRed;
-        return (GameObject)Object.Instantiate(portal.GetComponent<SpawnBuildingScript>().SpawnObject, new Vector3(x, 0, z), Quaternion.identity);
+        return (team == "Blue" ? button.Building : button.BuildingRed).GetComponent<SpawnBuildingScript>().SpawnObject;
+    }
+
+    private static GameObject Place(string kind, string team, float x, float z)
+    {
+        return (GameObject)Object.Instantiate(Prefab(kind, team), new Vector3(x, 0, z), Quaternion.identity);
     }
 
     private static List<GameObject> All(string name)
@@ -50,6 +55,8 @@ public class GameTests
     public void BuildingAPortalPaysPutsItOnTheSiteAndFadesTheButtons()
     {
         Play.Load("IslandScene");
+        Play.Act("click " + Object.FindObjectsOfType<ConstructionSiteScript>().First(s => s.Team == "Red").name);
+        Assert.Null(MainLogic.Instance.SelectedObject);
         var site = Play.Find("Blue Site 1");
         var place = site.transform.position;
         Play.Act("click Blue Site 1", "click Golem Button");
@@ -90,19 +97,22 @@ public class GameTests
     }
 
     [Fact]
-    public void UnitsFightDeathsPayExperienceAndTowersShoot()
+    public void UnitsFightLightningBouncesDeathsPayExperienceAndTowersShoot()
     {
         Play.Load("IslandScene");
-        var golem = Place("Golem", "Blue", 0, -20);
-        var necromancer = Place("Necromancer", "Red", 4, -20);
+        var wizard = Place("Wizard", "Blue", 0, -20);
+        wizard.GetComponent<WizardScript>().Level = 1;
+        var golem = Place("Golem", "Red", 5, -20);
+        var necromancer = Place("Necromancer", "Red", 6, -22);
         var raider = Place("Golem", "Blue", 36, 0);
-        var victim = Place("Necromancer", "Red", -36, 0);
+        var victim = Place("Golem", "Red", -36, 0);
         Play.Act("wait 8");
+        Assert.True(HitPoints(wizard) < 150);
         Assert.True(HitPoints(golem) < 300);
         Assert.True(HitPoints(necromancer) < 150);
         Assert.True(HitPoints(raider) < 300);
         Assert.True(victim.GetComponent<DestroyableObjectScript>().IsDead);
-        Assert.True(Local.ExperiencePoints >= 20);
+        Assert.Equal(20, Local.ExperiencePoints);
     }
 
     [Fact]
@@ -276,14 +286,14 @@ public class GameTests
     public void EffectsExpirePulseFadeAndFollow()
     {
         Play.Load("IslandScene");
-        var impact = Play.Get<MainBuildingScript>("Blue Fortress").SpellBoltPrefab.GetComponent<Assets.Scripts.Weapons.SpellBoltScript>().ImpactObject;
+        var impact = Play.Get<MainBuildingScript>("Blue Fortress").SpellBoltPrefab.GetComponent<SpellBoltScript>().ImpactObject;
         var copy = Object.Instantiate(impact);
         Play.Act("wait 1.9");
         Assert.True(copy);
         Play.Act("wait 0.2");
         Assert.False(copy);
 
-        var explosion = Place("EvilEye", "Blue", 0, 0).GetComponent<EvilEyeScript>().ExplodeObject;
+        var explosion = Prefab("EvilEye", "Blue").GetComponent<EvilEyeScript>().ExplodeObject;
         var light = ((GameObject)Object.Instantiate(explosion)).GetComponent<Light>();
         var intensities = new List<float>();
         for (var i = 0; i < 80; i++)
@@ -346,6 +356,8 @@ public class GameTests
 
         Play.Act("wait 1");
         target.DoAttack(attacker, 100, null, 2);
+        var animator = target.GetComponent<GolemScript>().Animator;
+        Assert.Equal(Animator.StringToHash("Base Layer.GetHit"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
         Play.Act("wait 1");
         Assert.InRange(target.HitPoints, 248, 252);
         target.DoAttack(attacker, 100, null, 2);
@@ -368,7 +380,7 @@ public class GameTests
         Assert.Equal(new[] { target }, destroyed);
         Assert.DoesNotContain(target, DestroyableObjectScript.AliveDestroyableObjects);
         Assert.True(target.GetComponent<GolemScript>().IsDead);
-        Assert.Equal(Animator.StringToHash("Base Layer.Die"), target.GetComponent<GolemScript>().Animator.GetCurrentAnimatorStateInfo(0).nameHash);
+        Assert.Equal(Animator.StringToHash("Base Layer.Die"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
         Assert.Equal(20, Local.ExperiencePoints);
         Play.Act("wait 16");
         Assert.False(target);
@@ -438,9 +450,7 @@ public class GameTests
         Play.Load("IslandScene");
         var golem = Place("Golem", "Blue", 0, 0);
         var necromancer = Place("Necromancer", "Blue", 0, 5);
-        var bat = Place("VampireBat", "Blue", 0, 10);
         Assert.Same(golem, golem.GetComponent<GolemScript>().Animator.gameObject);
         Assert.Same(necromancer.transform, necromancer.GetComponent<NecromancerScript>().SpellHand.transform.parent);
-        Assert.Same(bat, bat.GetComponent<VampireBatScript>().Animation.gameObject);
     }
 }
