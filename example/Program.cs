@@ -32,7 +32,8 @@ public static class Program
         var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         var action = words.Length > 0 ? words[0] : string.Empty;
         var rest = words.Length > 1 ? line.Substring(action.Length).Trim() : string.Empty;
-        if ((action == "click" || action == "show") && Find(rest) == null)
+        var target = action == "click" || action == "show" ? Find(rest) : null;
+        if ((action == "click" || action == "show") && target == null)
         {
             Console.WriteLine("No object called " + rest);
             return;
@@ -44,17 +45,17 @@ public static class Program
                 Host.Run(Number(words[1]));
                 break;
             case "click":
-                Host.Click(Find(rest));
+                Host.Click(target);
                 Host.Run(0.1f);
                 break;
             case "call":
                 Call(words.Skip(1).ToArray());
                 break;
             case "show":
-                Show(Find(rest));
+                Show(target);
                 break;
             case "list":
-                Console.WriteLine(string.Join(Environment.NewLine, Names().Where(n => n.Contains(rest))));
+                Console.WriteLine(string.Join(Environment.NewLine, Named().Select(n => n.Key).Where(n => n.Contains(rest))));
                 break;
             case "drag":
                 Host.Drag(Number(words[1]), Number(words[2]));
@@ -84,24 +85,23 @@ public static class Program
         return float.Parse(word, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>The names of the scene's objects, a name that several share numbered from its second on.</summary>
-    private static List<string> Names()
+    /// <summary>The scene's objects by name, a name that several share numbered from its second on.</summary>
+    private static List<KeyValuePair<string, GameObject>> Named()
     {
         var seen = new Dictionary<string, int>();
-        var names = new List<string>();
+        var named = new List<KeyValuePair<string, GameObject>>();
         foreach (var o in UnityEngine.Object.FindObjectsOfType<Transform>())
         {
             seen[o.name] = seen.TryGetValue(o.name, out var count) ? count + 1 : 1;
-            names.Add(seen[o.name] == 1 ? o.name : o.name + "#" + seen[o.name]);
+            named.Add(new KeyValuePair<string, GameObject>(seen[o.name] == 1 ? o.name : o.name + "#" + seen[o.name], o.gameObject));
         }
 
-        return names;
+        return named;
     }
 
     private static GameObject Find(string name)
     {
-        var index = Names().IndexOf(name);
-        return index < 0 ? null : UnityEngine.Object.FindObjectsOfType<Transform>()[index].gameObject;
+        return Named().FirstOrDefault(n => n.Key == name).Value;
     }
 
     /// <summary>Fires a dfGUI event binding: the longest leading words that name an object, then the method and its arguments.</summary>

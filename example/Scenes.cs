@@ -247,7 +247,7 @@ public static class Scenes
     private static GameObject Camera(string name, Vector3 position, bool main = false)
     {
         var o = Make(name, position);
-        o.transform.rotation = Quaternion.LookRotation(new Vector3(0, 0, 0) - new Vector3(0, position.y, position.z) + new Vector3(0, 0, 0.001f));
+        o.transform.rotation = Quaternion.LookRotation(new Vector3(0, -position.y, 0.001f - position.z));
         Add<Camera>(o);
         if (main)
         {

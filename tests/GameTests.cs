@@ -47,8 +47,7 @@ public class GameTests
             PlayerPrefs.SetInt("Local.Unlocked." + feature, 1);
         }
 
-        Host.Boot(level);
-        Host.Step();
+        Play.Reload(level);
     }
 
     [Fact]
@@ -197,16 +196,14 @@ public class GameTests
         Assert.Contains(ai.Buildings, b => b.name + "(Clone)" == built.name);
 
         PlayerPrefs.SetInt("MainMenu.SelectedDifficulty", 1);
-        Host.Boot("IslandScene");
-        Host.Step();
+        Play.Reload("IslandScene");
         Play.Act("wait 2");
         Assert.Empty(Object.FindObjectsOfType<SpawnBuildingScript>());
         Play.Act("click Blue Site 1", "click Golem Button", "wait 1");
         Assert.NotNull(Play.Find("VampireBatPortal Red(Clone)"));
 
         PlayerPrefs.SetInt("MainMenu.SelectedDifficulty", 2);
-        Host.Boot("IslandScene");
-        Host.Step();
+        Play.Reload("IslandScene");
         Assert.Equal(9, Play.Get<ComputerAi>("ComputerAI").Buildings.Count);
         Play.Act("click Blue Site 1", "click Golem Button", "wait 1");
         var counter = Object.FindObjectsOfType<SpawnBuildingScript>().Single(s => s.GetComponent<DestroyableObjectScript>().Team == "Red");

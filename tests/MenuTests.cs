@@ -31,8 +31,7 @@ public class MenuTests : IDisposable
             return;
         }
 
-        Host.Boot(MainMenuLogic.MainMenuSceneName);
-        Host.Step();
+        Play.Reload(MainMenuLogic.MainMenuSceneName);
     }
 
     private static GameObject Item(string panel, string title)
@@ -253,8 +252,7 @@ public class MenuTests : IDisposable
         MainLogic.Instance.PlayerKilled("Red");
         Assert.Equal(3, ScoreBoard.GetBestScore("IslandScene", MainMenuLogic.EasyComputerOpponent));
 
-        Host.Boot("IslandScene");
-        Host.Step();
+        Play.Reload("IslandScene");
         MainLogic.Instance.ScoreBoard.UnitKilled(Play.Find("Red Protector"));
         MainLogic.Instance.PlayerKilled("Red");
         Assert.Equal(3, ScoreBoard.GetBestScore("IslandScene", MainMenuLogic.EasyComputerOpponent));

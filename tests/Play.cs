@@ -17,6 +17,12 @@ public static class Play
     {
         Network.Disconnect();
         PlayerPrefs.DeleteAll();
+        Reload(level);
+    }
+
+    /// <summary>The level loaded again, saved progress kept, and its first frame run.</summary>
+    public static void Reload(string level)
+    {
         Host.Boot(level);
         Host.Step();
     }

@@ -8,27 +8,16 @@ namespace UnityEngine
         public float pitch = 1f;
         public float minDistance = 1f;
         public float maxDistance = 500f;
-        private bool playing;
-
-        public bool isPlaying { get { return playing; } }
-
         public void Play()
         {
-            playing = true;
         }
 
         public void PlayDelayed(float delay)
         {
-            playing = true;
         }
 
         public void PlayOneShot(AudioClip clip)
         {
-        }
-
-        public void Stop()
-        {
-            playing = false;
         }
     }
 

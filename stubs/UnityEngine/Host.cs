@@ -14,7 +14,7 @@ namespace UnityEngine
         private static readonly Dictionary<string, Action> levels = new Dictionary<string, Action>();
         private static readonly List<KeyValuePair<float, Action>> later = new List<KeyValuePair<float, Action>>();
         private static readonly Queue<Frame> input = new Queue<Frame>();
-        private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         private static int building;
         private static string pendingLevel;
 
@@ -136,7 +136,7 @@ namespace UnityEngine
                 }
             }
 
-            var behaviours = SceneObjects().SelectMany(o => o.components.OfType<Behaviour>()).ToList();
+            var behaviours = SceneBehaviours();
             foreach (var behaviour in behaviours.Where(b => !b.started).ToList())
             {
                 if (behaviour && behaviour.enabled && behaviour.gameObject.activeInHierarchy)
@@ -211,6 +211,11 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> SceneObjects()
         {
             return objects.Where(o => o.activeInHierarchy).ToList();
+        }
+
+        private static List<Behaviour> SceneBehaviours()
+        {
+            return SceneObjects().SelectMany(o => o.components.OfType<Behaviour>()).ToList();
         }
 
         internal static void Awaken(GameObject o)
@@ -288,7 +293,7 @@ namespace UnityEngine
         /// <summary>Sends a message to every script of the scene, as the engine sends its network messages.</summary>
         internal static void Broadcast(string message, params object[] args)
         {
-            foreach (var behaviour in SceneObjects().SelectMany(o => o.components.OfType<Behaviour>()).ToList())
+            foreach (var behaviour in SceneBehaviours())
             {
                 Send(behaviour, message, args);
             }
@@ -315,7 +320,7 @@ namespace UnityEngine
 
         internal static MethodInfo Find(Type type, string name, int argumentCount)
         {
-            var key = type.FullName + "." + name + "/" + argumentCount;
+            var key = (type, name, argumentCount);
             MethodInfo method;
             if (!methods.TryGetValue(key, out method))
             {

@@ -13,7 +13,11 @@ namespace UnityEngine
 
         public static bool isServer { get; private set; }
 
-        public static bool isClient { get; private set; }
+        /// <summary>Never: no server can be reached here.</summary>
+        public static bool isClient
+        {
+            get { return false; }
+        }
 
         public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
         {
@@ -41,7 +45,7 @@ namespace UnityEngine
         {
             if (isServer || isClient)
             {
-                isServer = isClient = false;
+                isServer = false;
                 Host.Broadcast("OnDisconnectedFromServer", NetworkDisconnection.Disconnected);
             }
         }
@@ -49,8 +53,7 @@ namespace UnityEngine
         public static Object Instantiate(Object prefab, Vector3 position, Quaternion rotation, int group)
         {
             var copy = Object.Instantiate(prefab, position, rotation);
-            var o = copy as GameObject ?? ((Component)copy).gameObject;
-            foreach (var view in o.GetComponentsInChildren<NetworkView>(true))
+            foreach (var view in Object.GameObjectOf(copy).GetComponentsInChildren<NetworkView>(true))
             {
                 view.viewID = new NetworkViewID(++lastViewId);
             }

@@ -50,13 +50,13 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            var transform = (original as GameObject ?? ((Component)original).gameObject).transform;
+            var transform = GameObjectOf(original).transform;
             return Instantiate(original, transform.position, transform.rotation);
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            var source = original as GameObject ?? ((Component)original).gameObject;
+            var source = GameObjectOf(original);
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var copy = CopyHierarchy(source, null, map);
             foreach (var pair in map)
@@ -172,7 +172,13 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target)
         {
-            Host.KeepOnLoad(target as GameObject ?? ((Component)target).gameObject);
+            Host.KeepOnLoad(GameObjectOf(target));
+        }
+
+        /// <summary>The GameObject itself, or the one a component belongs to.</summary>
+        internal static GameObject GameObjectOf(Object o)
+        {
+            return o as GameObject ?? ((Component)o).gameObject;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object
