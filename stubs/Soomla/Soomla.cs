@@ -15,13 +15,11 @@ namespace Soomla.Store
 
     public abstract class VirtualItem
     {
-        public string Name { get; private set; }
         public string Description { get; private set; }
         public string ItemId { get; private set; }
 
         protected VirtualItem(string name, string description, string itemId)
         {
-            Name = name;
             Description = description;
             ItemId = itemId;
         }
@@ -29,25 +27,15 @@ namespace Soomla.Store
 
     public class PurchaseWithMarket
     {
-        public string ProductId { get; private set; }
-        public double Price { get; private set; }
-
         public PurchaseWithMarket(string productId, double price)
         {
-            ProductId = productId;
-            Price = price;
         }
     }
 
     public abstract class PurchasableVirtualItem : VirtualItem
     {
-        public PurchaseWithMarket PurchaseType { get; private set; }
-
         protected PurchasableVirtualItem(string name, string description, string itemId, PurchaseWithMarket purchaseType)
-            : base(name, description, itemId)
-        {
-            PurchaseType = purchaseType;
-        }
+            : base(name, description, itemId) { }
     }
 
     public class VirtualCurrency : VirtualItem
@@ -57,15 +45,8 @@ namespace Soomla.Store
 
     public class VirtualCurrencyPack : PurchasableVirtualItem
     {
-        public int CurrencyAmount { get; private set; }
-        public string CurrencyItemId { get; private set; }
-
         public VirtualCurrencyPack(string name, string description, string itemId, int currencyAmount, string currencyItemId, PurchaseWithMarket purchaseType)
-            : base(name, description, itemId, purchaseType)
-        {
-            CurrencyAmount = currencyAmount;
-            CurrencyItemId = currencyItemId;
-        }
+            : base(name, description, itemId, purchaseType) { }
     }
 
     public abstract class VirtualGood : PurchasableVirtualItem
@@ -76,19 +57,9 @@ namespace Soomla.Store
 
     public class VirtualCategory
     {
-        public string Name { get; private set; }
-        public List<string> GoodItemIds { get; private set; }
-
         public VirtualCategory(string name, List<string> goodItemIds)
         {
-            Name = name;
-            GoodItemIds = goodItemIds;
         }
-    }
-
-    public class VirtualItemNotFoundException : Exception
-    {
-        public VirtualItemNotFoundException(string itemId) : base("No virtual item with itemId=" + itemId) { }
     }
 
     /// <summary>
@@ -127,12 +98,7 @@ namespace Soomla.Store
     {
         public static void BuyItem(string itemId)
         {
-            PurchasableVirtualItem item;
-            if (!SoomlaStore.Items.TryGetValue(itemId, out item))
-            {
-                throw new VirtualItemNotFoundException(itemId);
-            }
-            StoreEvents.OnMarketPurchaseCancelled?.Invoke(item);
+            StoreEvents.OnMarketPurchaseCancelled?.Invoke(SoomlaStore.Items[itemId]);
         }
     }
 }

@@ -7,9 +7,6 @@ namespace UnityEngine
     public enum AnimationCullingType
     {
         AlwaysAnimate,
-        BasedOnRenderers,
-        BasedOnClipBounds,
-        BasedOnUserBounds,
     }
 
     [Serializable]
@@ -21,7 +18,7 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        public AnimationCullingType cullingType = AnimationCullingType.BasedOnRenderers;
+        public AnimationCullingType cullingType;
         private string current;
         private List<AnimationState> states = new List<AnimationState>();
 

@@ -20,7 +20,6 @@ namespace UnityEngine
         public string tag
         {
             get { return this.go.tag; }
-            set { this.go.tag = value; }
         }
 
         public override string name

@@ -116,8 +116,8 @@ namespace UnityEngine
                     mousePosition = Input.mousePosition,
                     touches = new[]
                     {
-                        new Touch { fingerId = 0, position = center - half, deltaPosition = new Vector2(-delta.x, 0), phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved },
-                        new Touch { fingerId = 1, position = center + half, deltaPosition = delta, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved }
+                        new Touch { position = center - half, deltaPosition = new Vector2(-delta.x, 0) },
+                        new Touch { position = center + half, deltaPosition = delta }
                     }
                 });
             }

@@ -83,7 +83,7 @@ namespace UnityEngine
 
         public void RPC(string name, RPCMode mode, params object[] args)
         {
-            if (mode != RPCMode.All && mode != RPCMode.AllBuffered)
+            if (mode != RPCMode.All)
             {
                 return;
             }
@@ -168,11 +168,8 @@ namespace UnityEngine
 
     public enum RPCMode
     {
-        Server,
         Others,
-        OthersBuffered,
-        All,
-        AllBuffered
+        All
     }
 
     public enum NetworkConnectionError

@@ -107,7 +107,7 @@ namespace UnityEngine
                 var engineType = type.Assembly == typeof(Object).Assembly;
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (engineType || field.IsPublic || field.IsDefined(typeof(SerializeField)))
+                    if (engineType || field.IsPublic)
                     {
                         field.SetValue(to, CopyValue(field.GetValue(from), map));
                     }
@@ -190,10 +190,5 @@ namespace UnityEngine
         {
             return FindObjectsOfType<T>().FirstOrDefault();
         }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
-    {
     }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         private Material instanceMaterial;
 
         public Material material

@@ -6,11 +6,8 @@ public delegate void MouseEventHandler(dfControl control, dfMouseEventArgs mouse
 
 public class dfMouseEventArgs
 {
-    public dfControl Source { get; private set; }
-
     public dfMouseEventArgs(dfControl source)
     {
-        Source = source;
     }
 }
 
