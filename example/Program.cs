@@ -20,7 +20,15 @@ public static class Program
         string line;
         while (!Host.HasQuit && (line = Console.ReadLine()) != null)
         {
-            Act(line.Trim());
+            try
+            {
+                Act(line.Trim());
+            }
+            catch (Exception e)
+            {
+                // The scripts' own errors are logged by the engine; what gets here is an action that can't be read.
+                Console.WriteLine("Can't do \"" + line.Trim() + "\": " + (e is IndexOutOfRangeException ? "a value is missing." : e.Message));
+            }
         }
 
         Application.Quit();

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;
+using Assets.Scripts.CombatSystem;
 using Assets.Scripts.Units;
 using Assets.Scripts.Weapons;
 using UnityEngine;
@@ -121,7 +122,7 @@ public static class Scenes
         Bolt("Bat Bolt", 15);
         Bolt("Acid Bolt", 40, 3);
         Weapon<GunShotScript>("Gun Shot", s => s.AttackPower = 25);
-        Weapon<DragonBreathScript>("Dragon Breath", s => s.AttackPower = 10);
+        Weapon<DragonBreathScript>("Dragon Breath", s => { s.AttackPower = 10; s.DamageBonuses = new[] { new DamageBonus { EnemyName = "GolemUnit", Factor = 2 } }; });
         Weapon<LightningSpellScript>("Lightning", s => s.AttackPower = 40);
         Weapon<LifeDrainSpellScript>("Life Drain", s => s.AttackPower = 25);
         Weapon<NukeScript>("Nuke");
@@ -166,6 +167,7 @@ public static class Scenes
                 unit = Add<GolemScript>(o, s =>
                 {
                     s.Animator = Add<Animator>(o);
+                    s.DamageBonuses = new[] { new DamageBonus { EnemyName = "WizardUnit", Factor = 2 } };
                     s.GroundAttackDustPrefab = Prefabs["Dust"];
                     s.PunchAudioSource = Add<AudioSource>(Make("Punch", Vector3.zero, o));
                     s.StompAudioSource = Add<AudioSource>(Make("Stomp", Vector3.zero, o));
@@ -207,6 +209,7 @@ public static class Scenes
                 unit = Add<WarriorScript>(o, s =>
                 {
                     s.Animation = Add<Animation>(o);
+                    s.DamageBonuses = new[] { new DamageBonus { EnemyName = "NecromancerUnit", Factor = 2 } };
                     s.SwordSmallSwingAudioSource = Add<AudioSource>(Make("Small Swing", Vector3.zero, o));
                     s.SwordStabAudioSource = Add<AudioSource>(Make("Stab", Vector3.zero, o));
                     s.SwordLargeSwingAudioSource = Add<AudioSource>(Make("Large Swing", Vector3.zero, o));
@@ -360,7 +363,7 @@ public static class Scenes
             Add<dfLabel>(Make(label, Vector3.zero, item));
         }
 
-        Add<dfSprite>(Make("Icon", Vector3.zero, item));
+        Add<dfSprite>(Make("Icon", Vector3.zero, item), s => s.SpriteName = progressBar ? "MedalAwardGold" : null);
         if (progressBar)
         {
             Add<dfProgressBar>(Make("Progress Bar", Vector3.zero, item));

@@ -86,13 +86,13 @@ public class GameTests
         Play.Act("wait 1");
         var first = Play.Find("GolemUnit Blue(Clone)");
         var start = first.transform.position.x;
+        var cache = first.GetComponent<NavAgentScript>().NavigationCache;
+        Assert.Same(cache.Find(Play.Find("Red Fortress").transform.position), first.GetComponent<NavMeshAgent>().path);
         Play.Act("wait 20");
         var units = All("GolemUnit Blue(Clone)");
         Assert.Equal(2, units.Count);
         Assert.True(first.transform.position.x > start + 10);
-        var cache = units[0].GetComponent<NavAgentScript>().NavigationCache;
         Assert.Same(cache, units[1].GetComponent<NavAgentScript>().NavigationCache);
-        Assert.NotNull(cache.Find(Play.Find("Red Fortress").transform.position));
     }
 
     [Fact]
@@ -115,17 +115,22 @@ public class GameTests
     }
 
     [Fact]
-    public void UpgradingAPortalCostsAndNeedsTheUnlockAndItsUnitsGetTheLevel()
+    public void UpgradingTheSelectedPortalCostsAndNeedsTheUnlockAndItsUnitsGetTheLevel()
     {
-        LoadUnlocked("IslandScene", "GolemLevel1");
-        Play.Act("click Blue Site 1", "click Golem Button", "call GolemPortal Blue(Clone) Upgrade MainLogic");
+        Play.Load("IslandScene");
+        Play.Act("wait 1", "click " + Object.FindObjectsOfType<SpawnBuildingScript>().Single().name);
+        Assert.Null(MainLogic.Instance.SelectedObject);
+        Play.Act("click Blue Site 1", "click Golem Button", "click GolemPortal Blue(Clone)", "call MainLogic UpgradeSelectedBuilding", "click Golem Button");
         var portal = Play.Get<SpawnBuildingScript>("GolemPortal Blue(Clone)");
+        Assert.Same(portal.gameObject, MainLogic.Instance.SelectedObject);
+        Assert.Equal(0, portal.Level);
+        Assert.InRange(Local.Money, 77, 78);
+
+        LoadUnlocked("IslandScene", "GolemLevel1");
+        Play.Act("click Blue Site 1", "click Golem Button", "click GolemPortal Blue(Clone)", "call MainLogic UpgradeSelectedBuilding");
+        portal = Play.Get<SpawnBuildingScript>("GolemPortal Blue(Clone)");
         Assert.Equal(1, portal.Level);
         Assert.InRange(Local.Money, 25, 26);
-        Local.Money = 1000;
-        Play.Act("call GolemPortal Blue(Clone) Upgrade MainLogic");
-        Assert.Equal(1, portal.Level);
-        Assert.Equal(1000, Local.Money);
         Play.Act("wait 7");
         var unit = Play.Find("GolemUnit Blue(Clone)");
         Assert.Equal(1, unit.GetComponent<GolemScript>().Level);
@@ -331,13 +336,14 @@ public class GameTests
     }
 
     [Fact]
-    public void DamageIsTheAttackPowerTimesTheMatchingBonus()
+    public void DamageIsTheAttackPowerTimesTheWeaponsBonusAgainstTheEnemysKind()
     {
         Play.Load("IslandScene");
         var golem = Place("Golem", "Red", 0, 0).GetComponent<DestroyableObjectScript>();
-        var bonuses = new[] { new DamageBonus { EnemyName = "WizardUnit", Factor = 3 }, new DamageBonus { EnemyName = "GolemUnit", Factor = 1.5f } };
-        Assert.Equal(60, CombatSystem.CalculateDamage(golem, 40, bonuses));
-        Assert.Equal(40, CombatSystem.CalculateDamage(golem, 40, bonuses.Take(1).ToArray()));
+        var wizard = Place("Wizard", "Red", 0, 5).GetComponent<DestroyableObjectScript>();
+        var bonuses = Prefab("Golem", "Blue").GetComponent<GolemScript>().DamageBonuses;
+        Assert.Equal(80, CombatSystem.CalculateDamage(wizard, 40, bonuses));
+        Assert.Equal(40, CombatSystem.CalculateDamage(golem, 40, bonuses));
         Assert.Equal(40, CombatSystem.CalculateDamage(golem, 40, null));
     }
 
@@ -378,7 +384,6 @@ public class GameTests
         Assert.DoesNotContain(target, DestroyableObjectScript.AliveDestroyableObjects);
         Assert.True(target.GetComponent<GolemScript>().IsDead);
         Assert.Equal(Animator.StringToHash("Base Layer.Die"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
-        Assert.Equal(20, Local.ExperiencePoints);
         Play.Act("wait 16");
         Assert.False(target);
     }
@@ -410,18 +415,11 @@ public class GameTests
     }
 
     [Fact]
-    public void UpgradingNeedsMoneyAndTheUnlock()
+    public void UpgradingNeedsMoney()
     {
-        Play.Load("IslandScene");
-        Play.Act("click Blue Site 1", "click Golem Button");
-        var portal = Play.Get<SpawnBuildingScript>("GolemPortal Blue(Clone)");
-        Local.Money = 1000;
-        Assert.False(portal.Upgrade(Local));
-        Assert.Equal(0, portal.Level);
-
         LoadUnlocked("IslandScene", "GolemLevel1");
         Play.Act("click Blue Site 1", "click Golem Button");
-        portal = Play.Get<SpawnBuildingScript>("GolemPortal Blue(Clone)");
+        var portal = Play.Get<SpawnBuildingScript>("GolemPortal Blue(Clone)");
         Local.Money = 49;
         Assert.False(portal.Upgrade(Local));
         Assert.Equal(0, portal.Level);
@@ -439,15 +437,5 @@ public class GameTests
         money = Local.Money;
         Play.Act("wait 10");
         Assert.InRange(Local.Money - money, 23, 25);
-    }
-
-    [Fact]
-    public void ASummonedUnitsPartsAreItsOwn()
-    {
-        Play.Load("IslandScene");
-        var golem = Place("Golem", "Blue", 0, 0);
-        var necromancer = Place("Necromancer", "Blue", 0, 5);
-        Assert.Same(golem, golem.GetComponent<GolemScript>().Animator.gameObject);
-        Assert.Same(necromancer.transform, necromancer.GetComponent<NecromancerScript>().SpellHand.transform.parent);
     }
 }

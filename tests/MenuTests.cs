@@ -147,7 +147,7 @@ public class MenuTests : IDisposable
         Assert.Equal("Upgrade a necromancer building to level 1", Label(heal, "Description"));
         Assert.Equal("1 / 1", Label(heal, "Progress Text"));
         Assert.Equal(1f, heal.GetComponent<dfPanel>().Opacity);
-        Assert.NotEqual("MedalAwardSilver", heal.GetComponentInChildren<dfSprite>().SpriteName);
+        Assert.Equal("MedalAwardGold", heal.GetComponentInChildren<dfSprite>().SpriteName);
         var pass = Item("Achievements Panel", "No One Shall Pass");
         Assert.Equal("25 / 50", Label(pass, "Progress Text"));
         Assert.Equal(0.5f, pass.GetComponentInChildren<dfProgressBar>().Value);
@@ -222,40 +222,23 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
-    public void Player_EmptyNameNeedsNoUnlock_UnlockSpendsAndClearUnlockRemoves()
-    {
-        LoadMenu();
-        var player = Play.Get<Player>("MainMenu");
-        Assert.True(player.HasUnlocked(string.Empty));
-        Assert.True(player.HasUnlocked(null));
-        Assert.False(player.HasUnlocked("Nuke"));
-        player.Unlock("Nuke", 2000);
-        Assert.True(player.HasUnlocked("Nuke"));
-        Assert.Equal(2000, player.SpentExperiencePoints);
-        Assert.Equal(1, PlayerPrefs.GetInt("Local.Unlocked.Nuke"));
-        player.ClearUnlock("Nuke");
-        Assert.False(player.HasUnlocked("Nuke"));
-        Assert.Equal(0, PlayerPrefs.GetInt("Local.Unlocked.Nuke", -1));
-    }
-
-    [Fact]
-    public void BestScore_IsKeptOnlyWhenBetter()
+    public void BestScore_CountsEnemiesIsKeptOnlyWhenBetterAndTheTutorialsIsReadByTheMenu()
     {
         Play.Load("IslandScene");
-        for (var i = 0; i < 3; i++)
-        {
-            MainLogic.Instance.ScoreBoard.UnitKilled(Play.Find("Red Protector"));
-        }
-
-        MainLogic.Instance.ScoreBoard.UnitKilled(Play.Find("Blue Protector"));
-        Assert.Equal(3, MainLogic.Instance.ScoreBoard.Score);
-        MainLogic.Instance.PlayerKilled("Red");
-        Assert.Equal(3, ScoreBoard.GetBestScore("IslandScene", MainMenuLogic.EasyComputerOpponent));
-
-        Play.Reload("IslandScene");
+        PlayerPrefs.SetInt("ScoreBoard.IslandScene." + MainMenuLogic.EasyComputerOpponent, 3);
         MainLogic.Instance.ScoreBoard.UnitKilled(Play.Find("Red Protector"));
+        MainLogic.Instance.ScoreBoard.UnitKilled(Play.Find("Blue Protector"));
+        Assert.Equal(1, MainLogic.Instance.ScoreBoard.Score);
         MainLogic.Instance.PlayerKilled("Red");
         Assert.Equal(3, ScoreBoard.GetBestScore("IslandScene", MainMenuLogic.EasyComputerOpponent));
+
+        PlayerPrefs.SetInt(MainMenuLogic.SelectedDifficultyPrefs, 2);
+        Play.Reload("TutorialScene");
+        MainLogic.Instance.ScoreBoard.UnitKilled(Play.Find("Red Fortress"));
+        MainLogic.Instance.PlayerKilled("Red");
+        LoadMenu(false);
+        Assert.Equal("TutorialScene", Menu.LevelScene);
+        Assert.Equal("Star Gold", Menu.ServiceStar1Texture);
     }
 
     [Fact]

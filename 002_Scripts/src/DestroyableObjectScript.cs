@@ -72,6 +72,18 @@ public class DestroyableObjectScript : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A click on one of the local player's own portals or units selects it, unless a construction site or a button has taken the click.
+	/// </summary>
+	void OnMouseDown()
+	{
+		if (!MainLogic.ClickHasBeenHandled && this.Team == MainLogic.Instance.Player.Team && (this.GetComponent<SpawnBuildingScript>() != null || this.GetComponent<NavAgentBase>() != null))
+		{
+			MainLogic.Instance.SelectedObject = this.gameObject;
+			MainLogic.ClickHasBeenHandled = true;
+		}
+	}
+
+	/// <summary>
 	/// Takes an attack's damage: at once, or with a damage time spread over that many seconds (replacing the attacker's attack still running).
 	/// </summary>
 	public void DoAttack(DestroyableObjectScript attacker, int attackPower, DamageBonus[] damageBonuses, float damageTime = 0)

@@ -1,4 +1,4 @@
-// The common fighting and walking of a unit: attacks the closest enemy it can hurt when in range, otherwise moves toward it or the enemy tower.
+// The common fighting and walking of a unit: attacks the closest enemy it can hurt when in range, moves toward it when in sight, otherwise marches on the enemy tower.
 using UnityEngine;
 using Assets.Scripts;
 using Assets.Scripts.Units;
@@ -6,6 +6,7 @@ using Assets.Scripts.Units;
 public abstract class NavAgentBase : MonoBehaviour
 {
 	public float AttackDistance = 2;
+	public float SightDistance = 20;
 	public float StopDistance = 1;
 	public float speed = 3.5f;
 	public float attackCooldown;
@@ -48,7 +49,7 @@ public abstract class NavAgentBase : MonoBehaviour
 		this.attackCooldown = Mathf.Max(0, this.attackCooldown - Time.deltaTime);
 
 		DestroyableObjectScript target = null;
-		float closestDistance = float.MaxValue;
+		float closestDistance = this.SightDistance;
 		foreach (DestroyableObjectScript enemy in DestroyableObjectScript.AliveDestroyableObjects)
 		{
 			if (enemy.Team == self.Team || enemy.IsDead || unit.GetDamagePerSecond(enemy) <= 0 || (unit.IsMelee && enemy.GetComponent<FlyingNavAgentScript>() != null))

@@ -11,9 +11,10 @@ namespace UnityEngine
     {
         public float speed = 3.5f;
         public float stoppingDistance;
-        private Vector3[] corners = new Vector3[0];
         private int corner;
         private bool stopped;
+
+        public NavMeshPath path { get; private set; } = new NavMeshPath();
 
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
         {
@@ -29,7 +30,7 @@ namespace UnityEngine
 
         public bool SetPath(NavMeshPath path)
         {
-            this.corners = path.corners;
+            this.path = path;
             this.corner = 1;
             return true;
         }
@@ -46,14 +47,15 @@ namespace UnityEngine
 
         private void Update()
         {
-            if (this.stopped || this.corner >= this.corners.Length)
+            var corners = this.path.corners;
+            if (this.stopped || this.corner >= corners.Length)
             {
                 return;
             }
 
-            var target = this.corners[this.corner];
+            var target = corners[this.corner];
             var way = new Vector3(target.x - this.transform.position.x, 0, target.z - this.transform.position.z);
-            var last = this.corner == this.corners.Length - 1;
+            var last = this.corner == corners.Length - 1;
             var step = this.speed * Time.deltaTime;
             if (last && way.magnitude <= this.stoppingDistance)
             {

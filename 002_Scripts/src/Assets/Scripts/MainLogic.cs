@@ -1,4 +1,4 @@
-// The rules of a game in a play scene: the players and their income, the selected construction site, the camera, the score and the game's end.
+// The rules of a game in a play scene: the players and their income, the selected construction site, portal or unit, the camera, the score and the game's end.
 using System.Collections.Generic;
 using Assets.Scripts.Achievements;
 using UnityEngine;
@@ -28,7 +28,7 @@ namespace Assets.Scripts
 
         public ScoreBoard ScoreBoard { get; private set; }
 
-        public GameObject SelectedObject { get; private set; }
+        public GameObject SelectedObject { get; set; }
 
         public bool IsVictory { get; private set; }
 
@@ -94,6 +94,18 @@ namespace Assets.Scripts
         public void ClearObjectSelection()
         {
             this.SelectedObject = null;
+        }
+
+        /// <summary>
+        /// The game screen's upgrade button: upgrades the selected portal for the local player.
+        /// </summary>
+        public void UpgradeSelectedBuilding()
+        {
+            SpawnBuildingScript spawnBuilding = this.SelectedObject != null ? this.SelectedObject.GetComponent<SpawnBuildingScript>() : null;
+            if (spawnBuilding != null)
+            {
+                spawnBuilding.Upgrade(this.Player);
+            }
         }
 
         public void UnitKilled(GameObject unit)

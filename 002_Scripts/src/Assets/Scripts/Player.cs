@@ -80,7 +80,7 @@ namespace Assets.Scripts
         /// </summary>
         public bool Build(GameObject building, GameObject constructionSite)
         {
-            if (constructionSite == null || !this.CanBuild(building))
+            if (constructionSite == null || constructionSite.GetComponent<ConstructionSiteScript>() == null || !this.CanBuild(building))
             {
                 return false;
             }

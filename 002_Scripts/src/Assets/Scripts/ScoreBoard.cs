@@ -18,10 +18,11 @@ namespace Assets.Scripts
 
         /// <summary>
         /// Keeps this game's score for the loaded level and the selected difficulty when it beats the best one.
+        /// The tutorial has no difficulty choice: the menu reads its score under the first difficulty.
         /// </summary>
         public void SaveBestScore()
         {
-            string difficulty = MainMenuLogic.Difficulties[PlayerPrefs.GetInt(MainMenuLogic.SelectedDifficultyPrefs, 0)];
+            string difficulty = MainMenuLogic.Difficulties[Object.FindObjectOfType<TutorialScript>() != null ? 0 : PlayerPrefs.GetInt(MainMenuLogic.SelectedDifficultyPrefs, 0)];
             string key = GetKey(Application.loadedLevelName, difficulty);
             if (this.Score > PlayerPrefs.GetInt(key, 0))
             {

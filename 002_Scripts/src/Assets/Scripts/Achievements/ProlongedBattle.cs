@@ -20,11 +20,11 @@ namespace Assets.Scripts.Achievements
                     startTime = Time.time;
                 };
 
-            var levelName = Application.loadedLevelName;
-
             AchievementAccountant.Instance.ObjectDestroyed +=
                 (DestroyableObjectScript destroyedObject, Units.UnitScript attacker) =>
                 {
+                    var levelName = Application.loadedLevelName;
+
                     if (Time.time - startTime >= 1800f && !levelName.Contains("Tutorial")) // seconds
                     {
                        this.IncreaseCounter();
