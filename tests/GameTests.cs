@@ -149,9 +149,22 @@ public class GameTests
         var target = Play.Find("Nuke Designator(Clone)").transform.position;
         var near = Place("Golem", "Red", target.x + 2, target.z);
         var far = Place("Golem", "Red", target.x, target.z - 30);
-        Play.Act("wait 2");
-        Assert.True(near.GetComponent<DestroyableObjectScript>().IsDead);
-        Assert.False(far.GetComponent<DestroyableObjectScript>().IsDead);
+        var counts = new List<int>();
+        System.Action<int> listen = counts.Add;
+        AchievementAccountant.Instance.Nuke += listen;
+        try
+        {
+            Play.Act("wait 2");
+            Assert.True(near.GetComponent<DestroyableObjectScript>().IsDead);
+            Assert.False(far.GetComponent<DestroyableObjectScript>().IsDead);
+            Play.Act("wait 5");
+        }
+        finally
+        {
+            AchievementAccountant.Instance.Nuke -= listen;
+        }
+
+        Assert.Equal(new[] { Object.FindObjectsOfType<UnitScript>().Count(u => u.IsDead && (u.transform.position - target).magnitude < 8) }, counts);
     }
 
     [Fact]
@@ -386,6 +399,43 @@ public class GameTests
         Assert.Equal(Animator.StringToHash("Base Layer.Die"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
         Play.Act("wait 16");
         Assert.False(target);
+    }
+
+    [Fact]
+    public void UnitsWithoutAnAnimatorAreRemovedAndAnAbortedBoltIsNotCast()
+    {
+        Play.Load("IslandScene");
+        var bug = Place("AcidBug", "Red", 0, 20);
+        var necromancer = Place("Necromancer", "Red", 5, 20);
+        bug.GetComponent<AcidBugScript>().Animator = null;
+        necromancer.GetComponent<NecromancerScript>().Animator = null;
+        bug.GetComponent<DestroyableObjectScript>().DoAttack(null, 1000, null);
+        necromancer.GetComponent<DestroyableObjectScript>().DoAttack(null, 1000, null);
+
+        var caster = Place("Necromancer", "Blue", 0, -20);
+        var target = Place("Golem", "Red", 9, -20);
+        Host.Step();
+        Host.Step();
+        caster.GetComponent<NecromancerScript>().AbortAttack(); // as a golem's ground stomp does
+        Play.Act("wait 4");
+        Assert.Equal(300, HitPoints(target));
+        Play.Act("wait 12");
+        Assert.False(bug);
+        Assert.False(necromancer);
+    }
+
+    [Fact]
+    public void TheDragonBreathHitsOnlyWithinItsDamageDistance()
+    {
+        Play.Load("IslandScene");
+        var portal = Play.Get<SpawnBuildingButtonScript>("Golem Button").BuildingRed;
+        var near = (GameObject)Object.Instantiate(portal, new Vector3(0, 0, -17), Quaternion.identity);
+        var far = (GameObject)Object.Instantiate(portal, new Vector3(0, 0, -11), Quaternion.identity);
+        var breath = Prefab("DragonBug", "Blue").GetComponent<DragonBugScript>().DragonBreathPrefab;
+        ((GameObject)Object.Instantiate(breath, new Vector3(0, 1, -20), Quaternion.identity)).GetComponent<DragonBreathScript>().Attacker = Play.Get<DestroyableObjectScript>("Blue Fortress");
+        Play.Act("wait 4");
+        Assert.True(HitPoints(near) < 400);
+        Assert.Equal(400, HitPoints(far));
     }
 
     [Fact]

@@ -178,6 +178,7 @@ public class EvilEyeScript : Assets.Scripts.Units.UnitScript
             if (attackedEnemy == null || attackedEnemy.IsDead)
             {
                 AbortAttack();
+                return;
             }
 
             Vector3 targetPos;

@@ -414,6 +414,7 @@ public class MainMenuLogic : MonoBehaviour
 	private void OnDestroy()
 	{
 		UnsubscribeStoreEvents();
+		PlayHelper.Instance.BluetoothConnectionFailed -= OnBluetoothConnectionFailed;
 	}
 
 	// Update is called once per frame

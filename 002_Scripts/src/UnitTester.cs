@@ -154,6 +154,7 @@ public class UnitTester : MonoBehaviour
 			{
 				Destroy(o);
 			}
+			spawnedUnits.Clear();
 
 			SaveStatisticsToFile();
 

@@ -20,7 +20,7 @@ namespace Assets.Scripts.Achievements
                     var isHard = difficulty == MainMenuLogic.HardComputerOpponent;
                     var levelName = Application.loadedLevelName;
 
-                    if (isVictory && isHard && !levelName.Contains("Tutorial"))
+                    if (isVictory && isHard && !isMultiplayer && !levelName.Contains("Tutorial"))
                     {
                         this.IncreaseCounter();
                     }

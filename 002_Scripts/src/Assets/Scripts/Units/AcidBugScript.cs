@@ -181,6 +181,7 @@ namespace Assets.Scripts.Units
         public override void AbortAttack()
         {
             Animator.CrossFade(WalkState, 0.1f);
+            attackState = 0;
         }
 
         /// <summary>
@@ -209,10 +210,9 @@ namespace Assets.Scripts.Units
         {
             CommonDie(); // process death at beginning, so that this will not happen twice (gets called over network)
 
-            Animator.applyRootMotion = true;
-
             if (Animator != null)
             {
+                Animator.applyRootMotion = true;
                 if (UnityEngine.Random.Range(0, 2) == 0)
                     Animator.CrossFade(Die1State, 0.2f);
                 else

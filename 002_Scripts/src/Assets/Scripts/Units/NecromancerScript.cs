@@ -391,6 +391,7 @@ namespace Assets.Scripts.Units
         public override void AbortAttack()
         {
             this.Animator.CrossFade(WalkState, 0.1f);
+            this.attackState = ActionState.None;
         }
 
         public override void GetHit()
@@ -402,9 +403,9 @@ namespace Assets.Scripts.Units
         {
             this.CommonDie();
 
-            this.Animator.applyRootMotion = true;
             if (this.Animator != null)
             {
+                this.Animator.applyRootMotion = true;
                 this.Animator.CrossFade(DieState, 0.2f);
             }
 

@@ -97,7 +97,7 @@ namespace Assets.Scripts.Units
                 BoltAudioSource.Play();
             }
 
-            if (this.networkView.isMine)
+            if (PlayHelper.Instance.IsNetworkPlay && this.networkView.isMine)
             {
                 this.networkView.RPC("PlayBoltAudio", RPCMode.Others);
             }

@@ -71,7 +71,7 @@ namespace Assets.Scripts.Weapons
 
             Debug.DrawLine(backStart, frontStart, Color.red);
 
-            var rayCasts = Physics.RaycastAll(backStart, frontStart - backStart, frontDistance);
+            var rayCasts = Physics.RaycastAll(backStart, frontStart - backStart, frontDistance - backDistance);
             foreach (var rayCast in rayCasts)
             {
                 var destroyableObjectScript = rayCast.transform.GetComponent<DestroyableObjectScript>();

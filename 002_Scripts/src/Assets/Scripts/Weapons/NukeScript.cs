@@ -14,6 +14,7 @@ namespace Assets.Scripts.Weapons
 
 		private float aliveTime;
 		private bool hasNuked;
+		private int numberDestroyed;
 
 		private Vector3 cameraShake = new Vector3(0, 0, 0);
 
@@ -43,20 +44,20 @@ namespace Assets.Scripts.Weapons
 			{
 				float currentBlastRadius = Mathf.Min(BlastRadius, aliveTime * 8);
 				List<DestroyableObjectScript> destroyableObjects = DestroyableObjectScript.AliveDestroyableObjects.Where(destroyableObject => destroyableObject.GetComponent<SpawnBuildingScript>() == null && destroyableObject.GetComponent<MainBuildingScript>() == null && destroyableObject.GetComponent<ProtectorScript>() == null).ToList();
-				int numberDestroyed = 0;
 				foreach (DestroyableObjectScript destroyableObject in destroyableObjects)
 				{
 					if ((destroyableObject.transform.position - transform.position).magnitude < currentBlastRadius)
 					{
 						destroyableObject.DoAttack(null, 10000, new DamageBonus[0], 0);
-						numberDestroyed++;
+						if (destroyableObject.IsDead)
+							numberDestroyed++;
 					}
 				}
-				if (!hasNuked)
-				{
-					AchievementAccountant.OnNuke(numberDestroyed);
-					hasNuked = true;
-				}
+			}
+			else if (!hasNuked)
+			{
+				AchievementAccountant.OnNuke(numberDestroyed);
+				hasNuked = true;
 			}
 		}
 	}
