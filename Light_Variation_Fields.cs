@@ -1,4 +1,4 @@
-// The fields of Light_Variation, whose other part is Light_Variation_CSharp.cs (its constructor gives the defaults).
+// The fields of Light_Variation, whose other part is Light_Variation.cs (its constructor gives the defaults).
 public partial class Light_Variation
 {
     public float minIntensity;
