@@ -1,4 +1,4 @@
-// Tests of the jobs in a game (shared/jobs.md 9-20) through the start, then of the rules they rest on.
+// Tests of a game in play through the start, then of the rules it rests on.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// The main menu's jobs (1-8 of shared/jobs.md) through the start, then the menu-side rules: Player unlocks, best score, achievement reward.
+// The main menu through the start, then the menu-side rules: Player unlocks, best score, achievement reward.
 using System;
 using System.Collections.Generic;
 using System.Linq;
