@@ -48,7 +48,7 @@ public class ComputerAi : MonoBehaviour
         this.player.Level = 666;
         MainLogic.Instance.TeamPlayers.Add(this.player.Team, this.player);
 
-        var selectedDifficultyIndex = PlayerPrefs.GetInt("MainMenu.SelectedDifficulty", 0);
+        var selectedDifficultyIndex = PlayerPrefs.GetInt(MainMenuLogic.SelectedDifficultyPrefs, 0);
         this.isHighestDifficulty = MainMenuLogic.Difficulties[selectedDifficultyIndex] == MainMenuLogic.HardComputerOpponent;
         this.isLowestDifficulty = MainMenuLogic.Difficulties[selectedDifficultyIndex] == MainMenuLogic.EasyComputerOpponent;
 

@@ -213,14 +213,14 @@ public class GameTests
         var built = Object.FindObjectsOfType<SpawnBuildingScript>().Single();
         Assert.Contains(ai.Buildings, b => b.name + "(Clone)" == built.name);
 
-        PlayerPrefs.SetInt("MainMenu.SelectedDifficulty", 1);
+        PlayerPrefs.SetInt(MainMenuLogic.SelectedDifficultyPrefs, 1);
         Play.Reload("IslandScene");
         Play.Act("wait 2");
         Assert.Empty(Object.FindObjectsOfType<SpawnBuildingScript>());
         Play.Act("click Blue Site 1", "click Golem Button", "wait 1");
         Assert.NotNull(Play.Find("VampireBatPortal Red(Clone)"));
 
-        PlayerPrefs.SetInt("MainMenu.SelectedDifficulty", 2);
+        PlayerPrefs.SetInt(MainMenuLogic.SelectedDifficultyPrefs, 2);
         Play.Reload("IslandScene");
         Assert.Equal(9, Play.Get<ComputerAi>("ComputerAI").Buildings.Count);
         Play.Act("click Blue Site 1", "click Golem Button", "wait 1");

@@ -14,7 +14,7 @@ namespace Assets.Scripts.Achievements
             AchievementAccountant.Instance.GameOver +=
                 (bool isVictory, bool isMultiplayer) =>
                 {
-                    var selectedDifficultyIndex = PlayerPrefs.GetInt("MainMenu.SelectedDifficulty", 0);
+                    var selectedDifficultyIndex = PlayerPrefs.GetInt(MainMenuLogic.SelectedDifficultyPrefs, 0);
                     var difficulty = MainMenuLogic.Difficulties[selectedDifficultyIndex];
 
                     var isHard = difficulty == MainMenuLogic.HardComputerOpponent;
