@@ -137,11 +137,11 @@ public class EvilEyeScript : Assets.Scripts.Units.UnitScript
         if (Level >= 3) // Level3
         {
             BlastRadius += Level3BlastRadiusBonus;
-            DestroyableObjectScript s = GetComponent<DestroyableObjectScript>();
-            if (s != null)
+            DestroyableObjectScript destroyableObject = GetComponent<DestroyableObjectScript>();
+            if (destroyableObject != null)
             {
-                s.HitPoints *= 3;
-                s.MaxHitPoints *= 3;
+                destroyableObject.HitPoints *= 3;
+                destroyableObject.MaxHitPoints *= 3;
             }
         }
     }
@@ -200,14 +200,13 @@ public class EvilEyeScript : Assets.Scripts.Units.UnitScript
                 targetPos = storedTargetPos;
             }
 
-            var collisionDetectionPos = transform.position;
-            Vector3 direction = targetPos - collisionDetectionPos;
+            Vector3 direction = targetPos - transform.position;
             Vector3 walkVector = direction.normalized * 10.0f * Time.deltaTime;
             Vector3 nextPosition = transform.position + walkVector;
             var remainingDirectionVector = targetPos - nextPosition;
 
-            float distX = (targetPos - transform.position).magnitude;
-            if (Vector3.Dot(direction, remainingDirectionVector) < 0 || distX < 1.0f)
+            float distanceToTarget = (targetPos - transform.position).magnitude;
+            if (Vector3.Dot(direction, remainingDirectionVector) < 0 || distanceToTarget < 1.0f)
             {
                 // explode
 
@@ -227,9 +226,9 @@ public class EvilEyeScript : Assets.Scripts.Units.UnitScript
                         if (other.Team == evilEye.Team || other.IsDead)
                             continue;
 
-                        float distX1 = GetDistanceToObject(other);
+                        float distance = GetDistanceToObject(other);
 
-                        if (distX1 < BlastRadius)
+                        if (distance < BlastRadius)
                         {
                             other.DoAttack(evilEye, AttackPower, DamageBonuses, 0);
                         }

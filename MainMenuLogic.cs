@@ -374,11 +374,9 @@ public class MainMenuLogic : MonoBehaviour
 
 		// Screen resolutions
 		List<String> screenResolutionsList = new List<string>();
-		int i = 0;
 		foreach (Resolution resolution in Screen.resolutions)
 		{
 			screenResolutionsList.Add(resolution.width + " x " + resolution.height);
-			i++;
 		}
 		ScreenResolutions = screenResolutionsList.ToArray();
 
@@ -476,25 +474,25 @@ public class MainMenuLogic : MonoBehaviour
 		IsMultiplayerSelected = (Difficulties[selectedDifficulty] == BluetoothMultiplayer);
 		IsComputerOpponentSelected = (Difficulties[selectedDifficulty] == EasyComputerOpponent || Difficulties[selectedDifficulty] == MediumComputerOpponent || Difficulties[selectedDifficulty] == HardComputerOpponent);
 
-		int better = ScoreBoard.GetServiceStarCount(ScoreBoard.GetBestScore(LevelScene, Difficulties[selectedDifficulty]));
+		int serviceStarCount = ScoreBoard.GetServiceStarCount(ScoreBoard.GetBestScore(LevelScene, Difficulties[selectedDifficulty]));
 
-		if (better >= 1)
+		if (serviceStarCount >= 1)
 		{
 			ServiceStar1Texture = "Star Gold";
 		}
-		if (better >= 2)
+		if (serviceStarCount >= 2)
 		{
 			ServiceStar2Texture = "Star Gold";
 		}
-		if (better >= 3)
+		if (serviceStarCount >= 3)
 		{
 			ServiceStar3Texture = "Star Gold";
 		}
-		if (better >= 4)
+		if (serviceStarCount >= 4)
 		{
 			ServiceStar4Texture = "Star Gold";
 		}
-		if (better >= 5)
+		if (serviceStarCount >= 5)
 		{
 			ServiceStar5Texture = "Star Gold";
 		}

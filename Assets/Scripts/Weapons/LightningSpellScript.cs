@@ -51,16 +51,16 @@ namespace Assets.Scripts.Weapons
 			}
 			if (targetsInRange.Count > 0 && Bounces >= 2)
 			{
-				DestroyableObjectScript closestTarget = targetsInRange[Random.Range(0, targetsInRange.Count)];
-				targetsInRange.Remove(closestTarget);
-				targets.Add(closestTarget);
-				closestTarget.DoAttack(Attacker, (int)(AttackPower * (2.0f / 3.0f)), DamageBonuses, 0);
+				DestroyableObjectScript bounceTarget = targetsInRange[Random.Range(0, targetsInRange.Count)];
+				targetsInRange.Remove(bounceTarget);
+				targets.Add(bounceTarget);
+				bounceTarget.DoAttack(Attacker, (int)(AttackPower * (2.0f / 3.0f)), DamageBonuses, 0);
 			}
 			if (targetsInRange.Count > 0 && Bounces >= 3)
 			{
-				DestroyableObjectScript closestTarget = targetsInRange[Random.Range(0, targetsInRange.Count)];
-				targets.Add(closestTarget);
-				closestTarget.DoAttack(Attacker, (int)(AttackPower / 3), DamageBonuses, 0);
+				DestroyableObjectScript bounceTarget = targetsInRange[Random.Range(0, targetsInRange.Count)];
+				targets.Add(bounceTarget);
+				bounceTarget.DoAttack(Attacker, AttackPower / 3, DamageBonuses, 0);
 			}
 			if (PlayHelper.Instance.IsNetworkPlay)
 			{
