@@ -67,10 +67,10 @@ public class SpawnBuildingScript : UnitScript
 					unitScript.Level = this.Level;
 				}
 
-				NavAgentScript nc = newGameObject.GetComponent<NavAgentScript>(); 
-				if(nc!=null)
+				NavAgentScript navAgent = newGameObject.GetComponent<NavAgentScript>(); 
+				if(navAgent!=null)
 				{
-					nc.NavigationCache = navigationCache;
+					navAgent.NavigationCache = navigationCache;
 					
 					if(enemyFortressPosition == null)
 					{
@@ -79,12 +79,12 @@ public class SpawnBuildingScript : UnitScript
 						if(fortress!=null)
 						{
 							enemyFortressPosition = fortress.transform.position;
-							NavMeshPath p = new NavMeshPath();
-							NavMeshAgent n = nc.GetComponent<NavMeshAgent>();
-							if(n!=null)
+							NavMeshPath path = new NavMeshPath();
+							NavMeshAgent agent = navAgent.GetComponent<NavMeshAgent>();
+							if(agent!=null)
 							{
-								n.CalculatePath(this.enemyFortressPosition.Value, p);
-								navigationCache.Insert(this.enemyFortressPosition.Value, p);
+								agent.CalculatePath(this.enemyFortressPosition.Value, path);
+								navigationCache.Insert(this.enemyFortressPosition.Value, path);
 							}
 						}
 					}

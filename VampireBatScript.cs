@@ -114,11 +114,11 @@ public class VampireBatScript : UnitScript
         if (this.Level >= 3)
         {
             // Apply 3rd upgrades.
-            var unitComponent = this.GetComponent<DestroyableObjectScript>();
-            if (unitComponent != null)
+            var destroyableObject = this.GetComponent<DestroyableObjectScript>();
+            if (destroyableObject != null)
             {
-                unitComponent.MaxHitPoints += (int)(unitComponent.HitPoints * 0.75f);
-                unitComponent.HitPoints = unitComponent.MaxHitPoints;
+                destroyableObject.MaxHitPoints += (int)(destroyableObject.HitPoints * 0.75f);
+                destroyableObject.HitPoints = destroyableObject.MaxHitPoints;
             }
         }
 

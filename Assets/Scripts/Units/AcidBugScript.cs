@@ -71,11 +71,11 @@ namespace Assets.Scripts.Units
             lastPosition = transform.position;
             if (Level >= 1) // Level1
             {
-                DestroyableObjectScript s = GetComponent<DestroyableObjectScript>();
-                if (s != null)
+                DestroyableObjectScript destroyableObject = GetComponent<DestroyableObjectScript>();
+                if (destroyableObject != null)
                 {
-                    s.HitPoints += Level1HitPointBonus;
-                    s.MaxHitPoints += Level1HitPointBonus;
+                    destroyableObject.HitPoints += Level1HitPointBonus;
+                    destroyableObject.MaxHitPoints += Level1HitPointBonus;
                 }
             }
         }

@@ -126,11 +126,11 @@ namespace Assets.Scripts.Units
 
             if (Level >= 1) // Level1
             {
-                DestroyableObjectScript s = GetComponent<DestroyableObjectScript>();
-                if (s != null)
+                DestroyableObjectScript destroyableObject = GetComponent<DestroyableObjectScript>();
+                if (destroyableObject != null)
                 {
-                    s.HitPoints += Level1HitPointBonus;
-                    s.MaxHitPoints += Level1HitPointBonus;
+                    destroyableObject.HitPoints += Level1HitPointBonus;
+                    destroyableObject.MaxHitPoints += Level1HitPointBonus;
                 }
             }
         }
@@ -206,14 +206,14 @@ namespace Assets.Scripts.Units
         #region RPC methods
 
         /// <summary>
-        /// Sets the SpellBolt data.
+        /// Sets the dragon breath data.
         /// </summary>
-        /// <param name="spellBoltId">Spell bolt id.</param>
+        /// <param name="dragonBreathId">Dragon breath id.</param>
         /// <param name="attackerId">Attacker id.</param>
         [RPC]
-        void SetSpellData(NetworkViewID spellBoltId, NetworkViewID attackerId)
+        void SetSpellData(NetworkViewID dragonBreathId, NetworkViewID attackerId)
         {
-            DragonBreathScript.SetSpellData(spellBoltId, attackerId);
+            DragonBreathScript.SetSpellData(dragonBreathId, attackerId);
         }
 
         #endregion

@@ -173,9 +173,9 @@ namespace Assets.Scripts.Units
         }
 
         [RPC]
-        private void SetGunShotData(NetworkViewID spellBoltId, NetworkViewID attackerId, NetworkViewID targetId)
+        private void SetGunShotData(NetworkViewID gunShotId, NetworkViewID attackerId, NetworkViewID targetId)
         {
-            GunShotScript.SetGunShotData(spellBoltId, attackerId, targetId);
+            GunShotScript.SetGunShotData(gunShotId, attackerId, targetId);
         }
 
         public override float PerformAttack(DestroyableObjectScript enemy)

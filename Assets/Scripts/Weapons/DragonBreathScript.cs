@@ -82,11 +82,11 @@ namespace Assets.Scripts.Weapons
             }
         }
 
-        public static void SetSpellData(NetworkViewID spellBoltId, NetworkViewID attackerId)
+        public static void SetSpellData(NetworkViewID dragonBreathId, NetworkViewID attackerId)
         {
-            var spellBolt = NetworkView.Find(spellBoltId).GetComponent<DragonBreathScript>();
+            var dragonBreath = NetworkView.Find(dragonBreathId).GetComponent<DragonBreathScript>();
             var attacker = NetworkView.Find(attackerId).GetComponent<DestroyableObjectScript>();
-            spellBolt.Attacker = attacker;
+            dragonBreath.Attacker = attacker;
         }
 
         internal void SetSpellData(NetworkView instantiatingNetworkView, DestroyableObjectScript attacker)

@@ -45,9 +45,9 @@ namespace Assets.Scripts.Weapons
             }
         }
 
-        public static void SetGunShotData(NetworkViewID spellBoltId, NetworkViewID attackerId, NetworkViewID targetId)
+        public static void SetGunShotData(NetworkViewID gunShotId, NetworkViewID attackerId, NetworkViewID targetId)
         {
-            var gunShot = NetworkView.Find(spellBoltId).GetComponent<GunShotScript>();
+            var gunShot = NetworkView.Find(gunShotId).GetComponent<GunShotScript>();
             var attacker = NetworkView.Find(attackerId).GetComponent<DestroyableObjectScript>();
             var target = NetworkView.Find(targetId).GetComponent<DestroyableObjectScript>();
             gunShot.Attacker = attacker;
